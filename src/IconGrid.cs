@@ -35,6 +35,10 @@ sealed class IconGrid : Control
     int _contentH;           // full content height
 
     int _pad, _tileW, _tileH, _gap, _barH, _iconPx, _iconTop;
+    int? _dpi;
+
+    // Mono mist Control.DeviceDpi: de DPI van het scherm, één keer opgevraagd
+    new int DeviceDpi => _dpi ??= (int)CreateGraphics().DpiX;
 
     // fires while the list scrolls, so the title bar can name the on-screen group
     public event EventHandler? CurrentGroupChanged;

@@ -125,3 +125,6 @@ internal static class Program
         return SystemIcons.Application;
     }
 }
+
+/// <summary>Soort melding voor een dialoogvenster.</summary>
+internal enum DialogKind { Info, Success, Question, Warning, Error }

@@ -446,9 +446,9 @@ internal sealed class TrayApplicationContext : ApplicationContext
             _watcher = null;
             string path = AppConfig.ConfigPath;
             string? dir = Path.GetDirectoryName(path);
-            // Without the folder there is nothing to watch; StartWatcher is called again after a
-            // settings save.
-            if (!Directory.Exists(dir)) return;
+            // The folder is created so that a config.json written later (by the splash box,
+            // Configuratiebestand > Openen or by hand) is watched too.
+            Directory.CreateDirectory(dir!);
 
             _watcher = new FileSystemWatcher(dir, Path.GetFileName(path))
             {

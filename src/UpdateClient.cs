@@ -41,7 +41,7 @@ internal static class UpdateClient
             long total = resp.Content.Headers.ContentLength ?? -1;
 
             using var ms = new MemoryStream();
-            await using var stream = await resp.Content.ReadAsStreamAsync(ct);
+            using var stream = await resp.Content.ReadAsStreamAsync(ct);
             var buf = new byte[8192];
             int read;
             while ((read = await stream.ReadAsync(buf, ct)) > 0)
@@ -149,7 +149,7 @@ internal static class UpdateClient
         if (raw.Length == 0 || !Uri.TryCreate(raw, UriKind.RelativeOrAbsolute, out var uri))
             throw new UpdateException(Loc.T("De update-website gaf een ongeldige downloadlink."));
         if (!uri.IsAbsoluteUri)
-            uri = new Uri(new Uri("https://www.updates.example/notemplate.php?p=11"), uri);
+            uri = new Uri(new Uri(UpdateSettings.BaseUrl), uri);
         if (uri.Scheme != Uri.UriSchemeHttps && uri.Scheme != Uri.UriSchemeHttp)
             throw new UpdateException(Loc.T("De update-website gaf een downloadlink die niet wordt ondersteund."));
         return uri.AbsoluteUri;
@@ -230,8 +230,8 @@ internal static class UpdateClient
             target = Path.Combine(dir, FileNameFor(resp, url));
             long total = resp.Content.Headers.ContentLength ?? -1;
 
-            await using (var src = await resp.Content.ReadAsStreamAsync(ct))
-            await using (var dst = new FileStream(target, FileMode.Create, FileAccess.Write, FileShare.None, 81920, useAsync: true))
+            using (var src = await resp.Content.ReadAsStreamAsync(ct))
+            using (var dst = new FileStream(target, FileMode.Create, FileAccess.Write, FileShare.None, 81920, useAsync: true))
             {
                 var buf = new byte[81920];
                 long done = 0;

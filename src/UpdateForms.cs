@@ -666,7 +666,7 @@ internal sealed class UpdateNoticeForm : Form
 /// <summary>Shared update settings.</summary>
 internal static class UpdateSettings
 {
-    public const string BaseUrl = "https://www.updates.example/notemplate.php?p=11";
+    public static string BaseUrl => Environment.GetEnvironmentVariable("SNELMENU_UPDATE_URL") ?? "https://www.updates.example/notemplate.php?p=11";
     public const string AuthorPageUrl = "https://www.updates.example/?p=59";
 
     public const int ProgId = 3;
