@@ -103,11 +103,11 @@ internal sealed class AboutForm : Form
     }
 
     private static Label Value(string text) =>
-        new() { Text = text, AutoSize = true, MaximumSize = new Size(340, 0), Margin = new Padding(0, 2, 0, 6) };
+        new() { Text = text, AutoSize = true, MaximumSize = new Size(400, 0), Margin = new Padding(0, 2, 0, 6) };
 
     private static LinkLabel Link(string text, Action onClick)
     {
-        var link = new LinkLabel { Text = text, AutoSize = true, MaximumSize = new Size(340, 0), Margin = new Padding(0, 2, 0, 6) };
+        var link = new LinkLabel { Text = text, AutoSize = true, MaximumSize = new Size(400, 0), Margin = new Padding(0, 2, 0, 6) };
         link.LinkClicked += (_, _) => onClick();
         return link;
     }

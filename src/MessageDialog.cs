@@ -55,7 +55,6 @@ internal static class MessageDialog
 
         var buttons = new FlowLayoutPanel
         {
-            FlowDirection = FlowDirection.RightToLeft,
             WrapContents = false,
             AutoSize = true,
             AutoSizeMode = AutoSizeMode.GrowAndShrink,
@@ -64,10 +63,10 @@ internal static class MessageDialog
         };
         if (yesNo)
         {
-            // Rechts-naar-links: Nee komt rechts, Ja ervoor.
-            Button no = MakeButton(Loc.T("Nee"), DialogResult.No);
+            // Ja eerst, zodat die de focus krijgt en Enter "Ja" betekent.
             Button yes = MakeButton(Loc.T("Ja"), DialogResult.Yes);
-            buttons.Controls.AddRange([no, yes]);
+            Button no = MakeButton(Loc.T("Nee"), DialogResult.No);
+            buttons.Controls.AddRange([yes, no]);
             form.AcceptButton = yes;
             form.CancelButton = no;
         }
