@@ -42,8 +42,9 @@ internal sealed class TrayApplicationContext : ApplicationContext
     {
         _cfg = cfg;
         // Posts from FileSystemWatcher threads go through this context so the timers are touched
-        // on the UI thread. The fallback context would run them on the thread pool instead.
-        _ui = SynchronizationContext.Current ?? new SynchronizationContext();
+        // on the UI thread. No control exists yet, so Windows Forms may not have installed its
+        // context; the fallback is one for this (the UI) thread.
+        _ui = SynchronizationContext.Current ?? new WindowsFormsSynchronizationContext();
 
         _tray = new NotifyIcon
         {
