@@ -2,13 +2,19 @@ namespace SnelMenu;
 
 /// <summary>
 /// Doelen opzoeken en de iconen van menu-items maken: het ingestelde icoon (een .ico-pad, een
-/// afbeelding of "bestand,index"), anders het eigen icoon van het doel. Iconen worden onthouden.
+/// afbeelding, "bestand,index" of een ingebouwd icoon "builtin:naam"), anders het eigen icoon
+/// van het doel. Iconen worden onthouden.
 /// </summary>
 internal static class IconProvider
 {
     private static readonly Dictionary<string, Bitmap?> Cache = new(StringComparer.OrdinalIgnoreCase);
 
     private static readonly string[] ImageExtensions = [".png", ".bmp", ".jpg", ".jpeg", ".gif"];
+
+    /// <summary>Voorvoegsel van een ingebouwd icoon in de instelling; geen bestandspad begint zo.</summary>
+    public const string BuiltInPrefix = "builtin:";
+
+    private static FontFamily? _glyphFont;
 
     public static void ClearCache() => Cache.Clear();
 
@@ -53,10 +59,41 @@ internal static class IconProvider
         return image;
     }
 
-    /// <summary>Een icoon uit de instelling van een item: .ico, afbeelding, of "bestand,index".</summary>
+    /// <summary>De instelling voor het ingebouwde icoon met deze naam.</summary>
+    public static string BuiltInSpec(string name) => BuiltInPrefix + name;
+
+    /// <summary>De naam van het ingebouwde icoon in deze instelling, of null als het er geen is.</summary>
+    public static string? BuiltInName(string? spec) =>
+        spec != null && spec.Trim().StartsWith(BuiltInPrefix, StringComparison.OrdinalIgnoreCase)
+            ? spec.Trim()[BuiltInPrefix.Length..].Trim()
+            : null;
+
+    /// <summary>
+    /// Tekent een ingebouwd icoon van <paramref name="px"/> bij <paramref name="px"/> pixels met
+    /// "Segoe Fluent Icons", anders "Segoe MDL2 Assets", anders het standaardlettertype (dat
+    /// tekent dan het vervangteken). Een onbekende naam geeft een leeg, doorzichtig plaatje.
+    /// </summary>
+    public static Bitmap BuiltIn(string name, int px)
+    {
+        var bitmap = new Bitmap(px, px);
+        if (!IconGlyphs.Table.TryGetValue(name, out char glyph)) return bitmap;
+        _glyphFont ??= FontFamily.Families.FirstOrDefault(f => f.Name == "Segoe Fluent Icons")
+                       ?? FontFamily.Families.FirstOrDefault(f => f.Name == "Segoe MDL2 Assets")
+                       ?? FontFamily.GenericSansSerif;
+        using var g = Graphics.FromImage(bitmap);
+        using var font = new Font(_glyphFont, px * 0.8f, GraphicsUnit.Pixel);
+        using var brush = new SolidBrush(SystemColors.MenuText);
+        using var center = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+        g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
+        g.DrawString(glyph.ToString(), font, brush, new RectangleF(0, 0, px, px), center);
+        return bitmap;
+    }
+
+    /// <summary>Een icoon uit de instelling van een item: .ico, afbeelding, "bestand,index" of ingebouwd.</summary>
     public static Bitmap? FromSpec(string spec)
     {
         Size size = SystemInformation.SmallIconSize;
+        if (BuiltInName(spec) is string builtIn) return BuiltIn(builtIn, size.Width);
         int index = 0;
         int comma = spec.LastIndexOf(',');
         if (comma > 0 && int.TryParse(spec[(comma + 1)..].Trim(), out int parsed))

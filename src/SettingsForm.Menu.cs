@@ -86,6 +86,7 @@ internal sealed partial class SettingsForm
         Label hint = Note(Loc.T("Zo ziet het icoon er in het menu uit."));
         _lblHidden.MaximumSize = hint.MaximumSize = new Size(300, 0);
         _iconButtons.Controls.Add(Push(Loc.T("Icoon kiezen..."), ChooseIcon));
+        _iconButtons.Controls.Add(Push(Loc.T("Ingebouwde iconen..."), ChooseBuiltInIcon));
         TableLayoutPanel targetRow = FillRow(_txtTarget, Push(Loc.T("Bestand..."), BrowseTarget), Push(Loc.T("Map..."), () => BrowseFolder(_txtTarget)));
         TableLayoutPanel workRow = FillRow(_txtWorkDir, Push(Loc.T("Bladeren..."), () => BrowseFolder(_txtWorkDir)));
         _commonFields = [_txtName, _txtDescription, _chkBold, _txtIcon, _iconButtons];
@@ -377,6 +378,14 @@ internal sealed partial class SettingsForm
         if (file.Length == 0) file = IconProvider.ResolveTarget(item.Target) ?? "";
         using var picker = new IconPickerForm(file, index);
         if (picker.ShowDialog(this) == DialogResult.OK && picker.SelectedSpec is { } spec) _txtIcon.Text = spec;
+    }
+
+    /// <summary>Opent de kiezer voor ingebouwde iconen; de keuze wordt het icoon als "builtin:naam".</summary>
+    private void ChooseBuiltInIcon()
+    {
+        if (Current is null) return;
+        using var picker = new BuiltInIconForm(_txtIcon.Text);
+        if (picker.ShowDialog(this) == DialogResult.OK && picker.SelectedName is { } name) _txtIcon.Text = IconProvider.BuiltInSpec(name);
     }
 
     private static TextBox Box() => new() { Anchor = AnchorStyles.Left | AnchorStyles.Right };
