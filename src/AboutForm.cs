@@ -77,20 +77,7 @@ internal sealed class AboutForm : Form
         };
         text.Controls.AddRange([description, rows]);
 
-        var table = new TableLayoutPanel
-        {
-            Dock = DockStyle.Fill,
-            AutoSize = true,
-            AutoSizeMode = AutoSizeMode.GrowAndShrink,
-            ColumnCount = 2,
-            RowCount = 2,
-        };
-        table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-        table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-        table.Controls.Add(logo, 0, 0);
-        table.Controls.Add(text, 1, 0);
-        table.Controls.Add(close, 1, 1);
-        Controls.Add(table);
+        Controls.Add(MessageDialog.IconLayout(logo, text, close));
 
         AcceptButton = close;
         CancelButton = close;

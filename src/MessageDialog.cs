@@ -78,19 +78,8 @@ internal static class MessageDialog
             form.CancelButton = ok;
         }
 
-        var table = new TableLayoutPanel
-        {
-            Dock = DockStyle.Fill,
-            AutoSize = true,
-            AutoSizeMode = AutoSizeMode.GrowAndShrink,
-            ColumnCount = 2,
-            RowCount = 2,
-        };
-        table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-        table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
-        table.Controls.Add(picture, 0, 0);
-        table.Controls.Add(label, 1, 0);
-        table.Controls.Add(buttons, 0, 1);
+        var table = IconLayout(picture, label, buttons);
+        table.SetColumn(buttons, 0);
         table.SetColumnSpan(buttons, 2);
         form.Controls.Add(table);
 
@@ -105,6 +94,25 @@ internal static class MessageDialog
         MinimumSize = new Size(90, 30),
         Margin = new Padding(8, 0, 0, 0),
     };
+
+    /// <summary>Icoon links, tekst rechts en daaronder de knoppen: de indeling van de kleine vensters.</summary>
+    internal static TableLayoutPanel IconLayout(Control icon, Control text, Control bottom)
+    {
+        var table = new TableLayoutPanel
+        {
+            Dock = DockStyle.Fill,
+            AutoSize = true,
+            AutoSizeMode = AutoSizeMode.GrowAndShrink,
+            ColumnCount = 2,
+            RowCount = 2,
+        };
+        table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+        table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+        table.Controls.Add(icon, 0, 0);
+        table.Controls.Add(text, 1, 0);
+        table.Controls.Add(bottom, 1, 1);
+        return table;
+    }
 
     /// <summary>Groen rondje met een wit vinkje (size x size), voor geslaagde acties.</summary>
     public static Bitmap MakeCheckBitmap(int size)
