@@ -375,7 +375,7 @@ internal sealed partial class SettingsForm
         string file = item.Icon.Trim();
         int index = 0, comma = file.LastIndexOf(',');
         if (comma > 0 && int.TryParse(file[(comma + 1)..].Trim(), out int parsed)) (file, index) = (file[..comma], parsed);
-        if (file.Length == 0) file = IconProvider.ResolveTarget(item.Target) ?? "";
+        if (file.Length == 0 || IconProvider.BuiltInName(file) != null) file = IconProvider.ResolveTarget(item.Target) ?? "";
         using var picker = new IconPickerForm(file, index);
         if (picker.ShowDialog(this) == DialogResult.OK && picker.SelectedSpec is { } spec) _txtIcon.Text = spec;
     }
