@@ -8,8 +8,12 @@ namespace SnelMenu;
 /// </summary>
 internal static class MessageDialog
 {
-    /// <summary>Toont de melding. Zonder eigenaar staat het venster bovenop, midden op het scherm.</summary>
-    public static DialogResult Show(IWin32Window? owner, string title, string text, DialogKind kind, bool yesNo = false)
+    /// <summary>
+    /// Toont de melding. Zonder eigenaar staat het venster bovenop, midden op het scherm. Ja/Nee
+    /// kunnen een eigen tekst krijgen (bijvoorbeeld "Map openen" / "Sluiten").
+    /// </summary>
+    public static DialogResult Show(IWin32Window? owner, string title, string text, DialogKind kind, bool yesNo = false,
+        string? yesText = null, string? noText = null)
     {
         using var form = new Form
         {
@@ -64,8 +68,8 @@ internal static class MessageDialog
         if (yesNo)
         {
             // Ja eerst, zodat die de focus krijgt en Enter "Ja" betekent.
-            Button yes = MakeButton(Loc.T("Ja"), DialogResult.Yes);
-            Button no = MakeButton(Loc.T("Nee"), DialogResult.No);
+            Button yes = MakeButton(yesText ?? Loc.T("Ja"), DialogResult.Yes);
+            Button no = MakeButton(noText ?? Loc.T("Nee"), DialogResult.No);
             buttons.Controls.AddRange([yes, no]);
             form.AcceptButton = yes;
             form.CancelButton = no;

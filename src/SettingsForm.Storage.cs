@@ -122,33 +122,7 @@ internal sealed partial class SettingsForm
     /// <summary>Melding na een geslaagde actie, met de knoppen Map openen (selecteert het bestand) en Sluiten.</summary>
     private void ShowDone(string title, string text, string file)
     {
-        using var form = new Form
-        {
-            Text = title,
-            Icon = Program.AppIcon,
-            Font = Font,
-            FormBorderStyle = FormBorderStyle.FixedDialog,
-            MaximizeBox = false,
-            MinimizeBox = false,
-            ShowInTaskbar = false,
-            StartPosition = FormStartPosition.CenterParent,
-            AutoSize = true,
-            AutoSizeMode = AutoSizeMode.GrowAndShrink,
-            Padding = new Padding(16),
-        };
-        using Bitmap check = MessageDialog.MakeCheckBitmap(32);
-        var open = new Button { Text = Loc.T("Map openen"), AutoSize = true, MinimumSize = new Size(90, 30), DialogResult = DialogResult.Yes };
-        var close = new Button { Text = Loc.T("Sluiten"), AutoSize = true, MinimumSize = new Size(90, 30), DialogResult = DialogResult.Cancel };
-        form.AcceptButton = form.CancelButton = close;
-        var buttons = new FlowLayoutPanel { AutoSize = true, Anchor = AnchorStyles.Right, Margin = new Padding(0, 18, 0, 0) };
-        buttons.Controls.AddRange([open, close]);
-        var table = Table(2);
-        table.Dock = DockStyle.Fill;
-        table.Controls.Add(new PictureBox { Image = check, Size = new Size(32, 32), Margin = new Padding(0, 0, 14, 0) });
-        table.Controls.Add(new Label { Text = text, AutoSize = true, MaximumSize = new Size(420, 0), Margin = new Padding(0, 8, 0, 0) });
-        table.Controls.Add(buttons);
-        table.SetColumnSpan(buttons, 2);
-        form.Controls.Add(table);
-        if (form.ShowDialog(this) == DialogResult.Yes) WebLinks.RevealFile(file);
+        if (MessageDialog.Show(this, title, text, DialogKind.Success, true, Loc.T("Map openen"), Loc.T("Sluiten")) == DialogResult.Yes)
+            WebLinks.RevealFile(file);
     }
 }
