@@ -122,7 +122,7 @@ internal static class IconProvider
         string? file = ResolveTarget(target);
         if (file == null || !File.Exists(file)) return null;
         using var icon = Icon.ExtractAssociatedIcon(file);
-        return icon == null ? null : new Bitmap(icon.ToBitmap(), SystemInformation.SmallIconSize);
+        return icon == null ? null : Small(icon);
     }
 
     /// <summary>Icoon nummer <paramref name="index"/> uit een .exe of .dll, klein formaat.</summary>
@@ -136,12 +136,19 @@ internal static class IconProvider
             IntPtr handle = small[0] != IntPtr.Zero ? small[0] : large[0];
             if (handle == IntPtr.Zero) return null;
             using var icon = Icon.FromHandle(handle);
-            return new Bitmap(icon.ToBitmap(), SystemInformation.SmallIconSize);
+            return Small(icon);
         }
         finally
         {
             foreach (IntPtr h in small.Concat(large))
                 if (h != IntPtr.Zero) NativeMethods.DestroyIcon(h);
         }
+    }
+
+    /// <summary>Het icoon in menuformaat; de tussenafbeelding van ToBitmap wordt meteen opgeruimd.</summary>
+    private static Bitmap Small(Icon icon)
+    {
+        using Bitmap full = icon.ToBitmap();
+        return new Bitmap(full, SystemInformation.SmallIconSize);
     }
 }
