@@ -4,7 +4,10 @@ namespace SnelMenu;
 /// De ingebouwde iconen: naam (kebab case, zoals in IconCategories) naar het tekenpunt in de
 /// iconenlettertypen van Windows ("Segoe Fluent Icons" en "Segoe MDL2 Assets").
 /// Bron: het npm-pakket @fluentui/font-icons-mdl2 8.5.74 (lib-commonjs/fabric-icons*.js).
-/// Namen die daar niet in staan, ontbreken hier ook en krijgen een leeg plaatje.
+/// De laatste regels geven namen die daar anders heten het teken met dezelfde betekenis (file =
+/// Document, left = Back, right = Forward, chevron = ChevronRight, close = Cancel, music =
+/// MusicInCollection, apps = AllApps, gear = Settings, power = PowerButton, terminal =
+/// CommandPrompt, star = FavoriteStar).
 /// </summary>
 internal static class IconGlyphs
 {
@@ -52,6 +55,8 @@ internal static class IconGlyphs
         calculator-percentage=E94C calendar=E787 date-time=EC92 date-time-mirrored=EE93 stopwatch=E916
         work=E821 education=E7BE health=E95E calories=ECAD cafe=EC32 construction-cone=E98F home=E80F
         home-solid=EA8A favorite-star-fill=E735 flag=E7C1
+        file=E8A5 left=E72B right=E72A chevron=E76C close=E711 music=E940 apps=E71D gear=E713 power=E7E8
+        terminal=E756 star=E734
         """;
 
     /// <summary>Naam -> tekenpunt, hoofdletterongevoelig; één keer uit <see cref="Data"/> gelezen.</summary>

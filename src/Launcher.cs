@@ -13,18 +13,18 @@ internal static class Launcher
             return Loc.T("Dit menu-item heeft geen doel (target) ingesteld.");
 
         string target = Environment.ExpandEnvironmentVariables(item.Target.Trim().Trim('"'));
-        var psi = new ProcessStartInfo(target, Environment.ExpandEnvironmentVariables(item.Arguments ?? ""))
-        {
-            UseShellExecute = true,
-            WindowStyle = item.WindowStyle,
-        };
-        string workDir = Environment.ExpandEnvironmentVariables((item.WorkingDirectory ?? "").Trim().Trim('"'));
-        if (workDir.Length > 0)
-            psi.WorkingDirectory = workDir;
-        if (item.RunAsAdministrator)
-            psi.Verb = "runas";
         try
         {
+            var psi = new ProcessStartInfo(target, Environment.ExpandEnvironmentVariables(item.Arguments ?? ""))
+            {
+                UseShellExecute = true,
+                WindowStyle = item.WindowStyle,
+            };
+            string workDir = Environment.ExpandEnvironmentVariables((item.WorkingDirectory ?? "").Trim().Trim('"'));
+            if (workDir.Length > 0)
+                psi.WorkingDirectory = workDir;
+            if (item.RunAsAdministrator)
+                psi.Verb = "runas";
             Process.Start(psi)?.Dispose();
             return null;
         }

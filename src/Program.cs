@@ -70,7 +70,7 @@ internal static class Program
             AppConfig cfg = AppConfig.Load(out string? loadError);
             // De installer geeft de gekozen taal ook op de opdrachtregel mee (`--lang=`).
             // Die wordt alleen gebruikt als de config zelf nog geen geldige taal heeft.
-            if (!Loc.IsValid(cfg.Settings.Language) && Loc.IsValid(langArg))
+            if (loadError == null && !Loc.IsValid(cfg.Settings.Language) && Loc.IsValid(langArg))
             {
                 // The argument is stored trimmed and lower-cased, so Loc.IsValid accepts it in the
                 // config on later starts and the command line no longer matters.

@@ -32,8 +32,8 @@ internal sealed partial class SettingsForm
         "Je kunt het dan alleen nog via Taakbeheer (Ctrl+Shift+Esc) weer zien of afsluiten."));
     private readonly CheckBox _chkItemAdmin = Check(Loc.T("Als administrator uitvoeren"));
     private readonly CheckBox _chkBold = Check(Loc.T("Vetgedrukt in het menu"));
-    /// <summary>De knoppen onder het icoonveld ("Icoon kiezen..." en wat er later bij komt).</summary>
-    private readonly FlowLayoutPanel _iconButtons = new() { AutoSize = true, WrapContents = false, Margin = Padding.Empty };
+    /// <summary>De knoppen onder het icoonveld: icoon uit een bestand, ingebouwd icoon, bestand kiezen; ze lopen door op de volgende regel.</summary>
+    private readonly FlowLayoutPanel _iconButtons = new() { AutoSize = true, WrapContents = true, Margin = Padding.Empty };
     private readonly PictureBox _preview = new() { Size = new Size(24, 24), SizeMode = PictureBoxSizeMode.CenterImage };
     private GroupBox _itemGroup = null!;
     // Velden voor elk item behalve een scheidingslijn, en velden die alleen een gewoon item heeft.
@@ -87,7 +87,9 @@ internal sealed partial class SettingsForm
         _lblHidden.MaximumSize = hint.MaximumSize = new Size(300, 0);
         _iconButtons.Controls.Add(Push(Loc.T("Icoon kiezen..."), ChooseIcon));
         _iconButtons.Controls.Add(Push(Loc.T("Ingebouwde iconen..."), ChooseBuiltInIcon));
-        TableLayoutPanel targetRow = FillRow(_txtTarget, Push(Loc.T("Bestand..."), BrowseTarget), Push(Loc.T("Map..."), () => BrowseFolder(_txtTarget)));
+        _iconButtons.Controls.Add(Push(Loc.T("Bladeren..."), () => BrowseFile(_txtIcon, Loc.T("Kies een icoon"),
+            Loc.T("Iconen en afbeeldingen|*.ico;*.png;*.bmp;*.jpg;*.exe;*.dll|Alle bestanden|*.*"))));
+        TableLayoutPanel targetRow = FillRow(_txtTarget, Push(Loc.T("Bestand..."), () => BrowseFile(_txtTarget, Loc.T("Kies een programma of bestand"))), Push(Loc.T("Map..."), () => BrowseFolder(_txtTarget)));
         TableLayoutPanel workRow = FillRow(_txtWorkDir, Push(Loc.T("Bladeren..."), () => BrowseFolder(_txtWorkDir)));
         _commonFields = [_txtName, _txtDescription, _chkBold, _txtIcon, _iconButtons];
         _runFields = [targetRow, _txtArguments, workRow, _cmbWindow, _chkItemAdmin];
@@ -356,10 +358,10 @@ internal sealed partial class SettingsForm
         DeleteSelected();
     }
 
-    private void BrowseTarget()
+    private void BrowseFile(TextBox box, string title, string filter = "")
     {
-        using var dlg = new OpenFileDialog { Title = Loc.T("Kies een programma of bestand") };
-        if (dlg.ShowDialog(this) == DialogResult.OK) _txtTarget.Text = dlg.FileName;
+        using var dlg = new OpenFileDialog { Title = title, Filter = filter };
+        if (dlg.ShowDialog(this) == DialogResult.OK) box.Text = dlg.FileName;
     }
 
     private void BrowseFolder(TextBox box)

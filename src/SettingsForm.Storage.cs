@@ -15,14 +15,13 @@ internal sealed partial class SettingsForm
     {
         var move = new Button { Text = Loc.T("Verplaatsen..."), AutoSize = true };
         move.Click += (_, _) => MoveStorage();
-        ShowStorage();
         return Group(Loc.T("Opslaglocatie van de instellingen"),
             Note(Loc.T("Standaard staat het configuratiebestand in je gebruikersprofiel. Draagbaar gebruik betekent: config.json staat in dezelfde map als SnelMenu.exe. " +
                  "Verplaatsen gebeurt direct; niet-opgeslagen wijzigingen in dit venster worden bij Opslaan naar de nieuwe plek geschreven.")),
             _lblStorage, move);
     }
 
-    /// <summary>Toont waar de instellingen nu staan; draagbaar kan automatisch starten niet.</summary>
+    /// <summary>Toont waar de instellingen nu staan; draagbaar kan automatisch starten niet en staat het uit.</summary>
     private void ShowStorage()
     {
         StorageMode mode = ConfigStorage.Mode;
@@ -34,6 +33,7 @@ internal sealed partial class SettingsForm
         };
         _lblStorage.Text = Loc.F("Nu opgeslagen: {0}\n{1}", name, AppConfig.ConfigPath);
         _chkStartWithWindows.Enabled = mode != StorageMode.Portable;
+        if (mode == StorageMode.Portable) _chkStartWithWindows.Checked = false;
         _lblPortableNote.Visible = mode == StorageMode.Portable;
     }
 

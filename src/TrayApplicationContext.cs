@@ -494,6 +494,7 @@ internal sealed class TrayApplicationContext : ApplicationContext
         if (_popup != null && !_popup.IsDisposed) _popup.Close();
         var old = _cfg;
         _cfg = c;
+        Loc.Init(c.Settings.Language, null);
         IconProvider.ClearCache();
         ApplySettingsChange(old, c);
         return true;

@@ -378,7 +378,7 @@ internal sealed class UpdateForm : Form
         {
             var progress = new Progress<(long Received, long Total)>(p =>
             {
-                if (IsDisposed) return;
+                if (IsDisposed || !_busy) return;
                 if (p.Total > 0)
                 {
                     SetPercent((int)(p.Received * 100 / p.Total));

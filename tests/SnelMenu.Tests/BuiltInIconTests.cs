@@ -17,9 +17,8 @@ public class BuiltInIconTests
         using var image = IconProvider.FromSpec(spec);
         Assert.Equal(SystemInformation.SmallIconSize, image!.Size);
 
-        // Een naam die niet in de tabel staat, geeft een leeg (doorzichtig) plaatje.
-        using var blank = IconProvider.FromSpec("builtin:file")!;
-        Assert.All(Enumerable.Range(0, blank.Width * blank.Height), i => Assert.Equal(0, blank.GetPixel(i % blank.Width, i / blank.Width).A));
+        // Elke naam in de kiezer heeft een teken.
+        Assert.All(IconCategories.All.SelectMany(c => c.Icons), name => Assert.True(IconGlyphs.Table.ContainsKey(name), name));
     }
 
     [Fact]
