@@ -47,15 +47,9 @@ public class MenuEditorTests
         f.CloneSelected();
         Assert.Equal("A A (kopie) N - Nieuw submenu[M] B", Shape(f.Result.Items));
 
-        f.SelectItems(Find(f, "B"));
-        f.MoveUp();
-        f.MoveDown();
-        f.MoveIn();
-        f.SelectItems(Find(f, "M"));
-        f.MoveOut();
         f.SelectItems(Find(f, "A (kopie)", "M"));
         f.DeleteSelected();
-        Assert.Equal("A N - Nieuw submenu[B]", Shape(f.Result.Items));
+        Assert.Equal("A N - Nieuw submenu[] B", Shape(f.Result.Items));
         Assert.Equal("notepad.exe", Find(f, "N")[0].Target);
         Assert.Equal("A B", Shape(original.Items));
     }

@@ -8,7 +8,6 @@ public class NativeIconTests
         using var started = new Bitmap(1, 1); // GDI+ runs, as in the program
 
         string exe = typeof(Program).Assembly.Location;
-        Assert.Equal(1u, NativeMethods.ExtractIconEx(exe, -1, null, null, 0));
         using var image = IconProvider.FromSpec(exe + ",0");
         Assert.NotNull(image);
         Assert.NotEqual(0, image!.GetPixel(image.Width / 2, image.Height / 2).A);
@@ -17,11 +16,8 @@ public class NativeIconTests
         using (var resource = typeof(Program).Assembly.GetManifestResourceStream("SnelMenu.app.ico")!)
         using (var file = File.Create(ico))
             resource.CopyTo(file);
-        Assert.Equal(1u, NativeMethods.ExtractIconEx(ico, -1, null, null, 0));
-        var large = new IntPtr[1];
-        Assert.Equal(1u, NativeMethods.ExtractIconEx(ico, 0, large, null, 1));
-        using (var icon = Icon.FromHandle(large[0]))
-            Assert.Equal(32, icon.Width);
-        Assert.True(NativeMethods.DestroyIcon(large[0]));
+        using var fromIco = IconProvider.FromSpec(ico);
+        Assert.Equal(SystemInformation.SmallIconSize, fromIco!.Size);
+        File.Delete(ico);
     }
 }

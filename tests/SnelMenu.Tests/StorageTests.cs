@@ -1,23 +1,13 @@
-using Microsoft.Win32;
-
 namespace SnelMenu.Tests;
 
-/// <summary>Opslaglocatie verplaatsen en back-up / herstel. Het register krijgt na elke test de standaardmodus terug.</summary>
+/// <summary>Opslaglocatie verplaatsen en back-up / herstel; TempConfig zet de opslagwaarden in het register na elke test terug.</summary>
 public sealed class StorageTests : IDisposable
 {
     private readonly TempConfig _temp = new();
 
     public StorageTests() => Loc.Init("nl", null);
 
-    public void Dispose()
-    {
-        using (RegistryKey? key = Registry.CurrentUser.OpenSubKey(ConfigStorage.RegistryKey, true))
-        {
-            key?.DeleteValue("StorageMode", false);
-            key?.DeleteValue("StorageFolder", false);
-        }
-        _temp.Dispose();
-    }
+    public void Dispose() => _temp.Dispose();
 
     [Fact]
     public void MoveToAnotherFolderAndBack()
