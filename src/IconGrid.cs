@@ -37,8 +37,14 @@ sealed class IconGrid : Control
     int _pad, _tileW, _tileH, _gap, _barH, _iconPx, _iconTop;
     int? _dpi;
 
-    // Mono mist Control.DeviceDpi: de DPI van het scherm, één keer opgevraagd
-    new int DeviceDpi => _dpi ??= (int)CreateGraphics().DpiX;
+    // Mono lacks Control.DeviceDpi: the screen's DPI, read once
+    new int DeviceDpi => _dpi ??= ScreenDpi();
+
+    int ScreenDpi()
+    {
+        using var g = CreateGraphics();
+        return (int)g.DpiX;
+    }
 
     // fires while the list scrolls, so the title bar can name the on-screen group
     public event EventHandler? CurrentGroupChanged;

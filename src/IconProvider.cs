@@ -94,14 +94,8 @@ internal static class IconProvider
     {
         Size size = SystemInformation.SmallIconSize;
         if (BuiltInName(spec) is string builtIn) return BuiltIn(builtIn, size.Width);
-        int index = 0;
-        int comma = spec.LastIndexOf(',');
-        if (comma > 0 && int.TryParse(spec[(comma + 1)..].Trim(), out int parsed))
-        {
-            index = parsed;
-            spec = spec[..comma];
-        }
-        string? file = ResolveTarget(spec);
+        var (path, index) = SplitIndex(spec);
+        string? file = ResolveTarget(path);
         if (file == null || !File.Exists(file)) return null;
         string ext = Path.GetExtension(file).ToLowerInvariant();
         if (ext == ".ico")
@@ -115,6 +109,13 @@ internal static class IconProvider
             return new Bitmap(original, size);
         }
         return Extract(file, index);
+    }
+
+    /// <summary>Splitst "bestand,index" in het bestand en het iconnummer; zonder nummer is dat 0.</summary>
+    public static (string File, int Index) SplitIndex(string spec)
+    {
+        int comma = spec.LastIndexOf(',');
+        return comma > 0 && int.TryParse(spec[(comma + 1)..].Trim(), out int index) ? (spec[..comma], index) : (spec, 0);
     }
 
     private static Bitmap? FromTarget(string target)

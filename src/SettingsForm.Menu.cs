@@ -143,7 +143,7 @@ internal sealed partial class SettingsForm
         RefreshList();
     }
 
-    // --- De bewerkingen op de lijst (zonder vragen, ook voor de tests) ---
+    // --- De bewerkingen op de lijst (zonder vragen; de knoppen vragen eerst waar nodig) ---
 
     /// <summary>Selecteert precies deze items en toont de lijst opnieuw.</summary>
     internal void SelectItems(params MenuItemConfig[] items)
@@ -374,9 +374,7 @@ internal sealed partial class SettingsForm
     private void ChooseIcon()
     {
         if (Current is not { } item) return;
-        string file = item.Icon.Trim();
-        int index = 0, comma = file.LastIndexOf(',');
-        if (comma > 0 && int.TryParse(file[(comma + 1)..].Trim(), out int parsed)) (file, index) = (file[..comma], parsed);
+        var (file, index) = IconProvider.SplitIndex(item.Icon.Trim());
         if (file.Length == 0 || IconProvider.BuiltInName(file) != null) file = IconProvider.ResolveTarget(item.Target) ?? "";
         using var picker = new IconPickerForm(file, index);
         if (picker.ShowDialog(this) == DialogResult.OK && picker.SelectedSpec is { } spec) _txtIcon.Text = spec;

@@ -222,7 +222,7 @@ internal sealed class TrayApplicationContext : ApplicationContext
         finally
         {
             _modalOpen = false;
-            // The watcher is restarted because the config folder may only exist after this save.
+            // The watcher is restarted because the settings window may have moved the config file.
             StartWatcher();
         }
         if (checkNow || (recheckIfChannelsChanged && recheckNow))
@@ -234,7 +234,7 @@ internal sealed class TrayApplicationContext : ApplicationContext
         string path = AppConfig.ConfigPath;
         try
         {
-            // De map wordt pas bij opslaan aangemaakt; maak het bestand zonodig eerst aan.
+            // Het bestand bestaat pas na de eerste keer opslaan; maak het zonodig eerst aan.
             if (!File.Exists(path))
                 _cfg.Save();
 
