@@ -1,10 +1,9 @@
+using static SnelMenu.Tests.FormControls;
+
 namespace SnelMenu.Tests;
 
 public class SettingsFormTests
 {
-    private static IEnumerable<Control> All(Control parent) =>
-        parent.Controls.Cast<Control>().SelectMany(c => All(c).Prepend(c));
-
     [Fact]
     public void OpslaanHandsBackTheEditedCopyAndAppliesTheLanguage()
     {

@@ -1,12 +1,10 @@
 using SnelMenu.Stubs;
+using static SnelMenu.Tests.FormControls;
 
 namespace SnelMenu.Tests;
 
 public class UpdateFormsTests
 {
-    private static IEnumerable<Control> All(Control parent) =>
-        parent.Controls.Cast<Control>().SelectMany(c => All(c).Prepend(c));
-
     [Theory]
     [InlineData("Downloaden", true)]
     [InlineData("Later", false)]
