@@ -14,10 +14,13 @@ internal static class AutostartHelper
 
     private static string ExeCommand => "\"" + Application.ExecutablePath + "\"";
 
-    /// <summary>Zet de Run-waarde gelijk aan de instellingen (ook een verhuisde exe); zonder meldingen.</summary>
+    /// <summary>
+    /// Zet de Run-waarde gelijk aan de instellingen (ook een verhuisde exe); zonder meldingen.
+    /// Draagbaar geldt als uit: daar is automatisch starten niet beschikbaar.
+    /// </summary>
     public static void SyncRunValueSilently(bool startWithWindows, bool runAsAdministrator)
     {
-        try { SetRunValue(startWithWindows && !runAsAdministrator); } catch { }
+        try { SetRunValue(startWithWindows && !runAsAdministrator && ConfigStorage.Mode != StorageMode.Portable); } catch { }
     }
 
     /// <summary>Past het automatisch starten aan; geeft een foutmelding of null.</summary>

@@ -261,8 +261,9 @@ internal sealed class UpdateForm : Form
         try
         {
             var (alpha, beta) = _getChannels();
-            var progress = new Progress<int>(SetPercent);
+            var progress = new Progress<int>(p => { if (_busy) SetPercent(p); });
             var reply = UpdateClient.Parse(await UpdateClient.GetPageAsync(UpdateSettings.CheckUrl(alpha, beta), progress, ct));
+            SetPercent(100); // late reports are ignored once the window is no longer busy
             switch (reply.Kind)
             {
                 case ReplyKind.Text:
@@ -320,8 +321,9 @@ internal sealed class UpdateForm : Form
 
         try
         {
-            var progress = new Progress<int>(SetPercent);
+            var progress = new Progress<int>(p => { if (_busy) SetPercent(p); });
             var reply = UpdateClient.Parse(await UpdateClient.GetPageAsync(UpdateSettings.ChangelogUrl(), progress, ct));
+            SetPercent(100); // late reports are ignored once the window is no longer busy
             if (reply.Kind == ReplyKind.Changelog)
             {
                 using var dlg = new ChangelogForm(reply.Message) { TopMost = TopMost };

@@ -10,15 +10,28 @@ public class AutostartTests
     public void ApplySetsAndRemovesTheRunValue()
     {
         using var saved = new SavedRegistryValues(RunKey, "SnelMenu");
-        string? Run()
-        {
-            using RegistryKey? key = Registry.CurrentUser.OpenSubKey(RunKey);
-            return key?.GetValue("SnelMenu") as string;
-        }
-
         Assert.Null(AutostartHelper.Apply(true, false));
         Assert.Equal("\"" + Application.ExecutablePath + "\"", Run());
         Assert.Null(AutostartHelper.Apply(false, false));
         Assert.Null(Run());
+    }
+
+    [Fact]
+    public void TheSyncAtStartRemovesTheRunValueInPortableMode()
+    {
+        using var saved = new SavedRegistryValues(RunKey, "SnelMenu");
+        Assert.Null(AutostartHelper.Apply(true, false));
+        // Een config.json naast de exe betekent draagbaar.
+        string portable = Path.Combine(ConfigStorage.ExeFolder, "config.json");
+        File.WriteAllText(portable, "{}");
+        try { AutostartHelper.SyncRunValueSilently(true, false); }
+        finally { File.Delete(portable); }
+        Assert.Null(Run());
+    }
+
+    private static string? Run()
+    {
+        using RegistryKey? key = Registry.CurrentUser.OpenSubKey(RunKey);
+        return key?.GetValue("SnelMenu") as string;
     }
 }

@@ -32,16 +32,54 @@ public class UpdateFormsTests
         File.WriteAllText(releases, $"40 | 4.0 | stable | {name} | Nieuw. | New.\n");
         using var server = new UpdateServer(0, releases);
         Environment.SetEnvironmentVariable("SNELMENU_UPDATE_URL", server.BaseUrl);
-        SynchronizationContext? xunitContext = SynchronizationContext.Current;
         try
         {
             UpdateReply reply = UpdateClient.Parse("DOWNLOAD|INFO|Nieuw.|download/" + name);
             using var form = new UpdateForm(() => (false, false), reply);
+            ShowUntilMessage(form, "Het gedownloade bestand is geen geldig installatieprogramma.", 0);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SNELMENU_UPDATE_URL", null);
+            File.Delete(releases);
+            File.Delete(served);
+        }
+    }
+
+    [Theory]
+    [InlineData("notemplate.php", "Je gebruikt de nieuwste versie.", 100)]
+    [InlineData("andere.php", "Onbekend programma.", 0)]
+    public void ACheckEndsWithTheBarFullOrAtZeroUnderAnError(string page, string message, int percent)
+    {
+        Loc.Init("nl", null);
+        string releases = Path.GetTempFileName();
+        using var server = new UpdateServer(0, releases);
+        Environment.SetEnvironmentVariable("SNELMENU_UPDATE_URL", server.BaseUrl.Replace("notemplate.php", page));
+        try
+        {
+            using var form = new UpdateForm(() => (false, false), autoCheck: true);
+            ShowUntilMessage(form, message, percent);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SNELMENU_UPDATE_URL", null);
+            File.Delete(releases);
+        }
+    }
+
+    /// <summary>
+    /// Toont het venster tot de melding er staat en laat late voortgangsmeldingen nog aankomen;
+    /// de balk moet dan op <paramref name="percent"/> staan.
+    /// </summary>
+    private static void ShowUntilMessage(UpdateForm form, string message, int percent)
+    {
+        SynchronizationContext? xunitContext = SynchronizationContext.Current;
+        try
+        {
             // Zoals in Application.Run lopen voortzettingen en voortgangsmeldingen via de berichtenlus van het venster.
             SynchronizationContext.SetSynchronizationContext(new FormContext(form));
             form.Show();
-            string error = "Het gedownloade bestand is geen geldig installatieprogramma.";
-            for (int i = 0; i < 500 && !All(form).Any(c => c.Text == error); i++)
+            for (int i = 0; i < 500 && !All(form).Any(c => c.Text == message); i++)
             {
                 Application.DoEvents();
                 Thread.Sleep(20);
@@ -51,16 +89,10 @@ public class UpdateFormsTests
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
-            Assert.Contains(All(form), c => c.Text == error);
-            Assert.Equal(0, All(form).OfType<ProgressBar>().Single().Value);
+            Assert.Contains(All(form), c => c.Text == message);
+            Assert.Equal(percent, All(form).OfType<ProgressBar>().Single().Value);
         }
-        finally
-        {
-            SynchronizationContext.SetSynchronizationContext(xunitContext);
-            Environment.SetEnvironmentVariable("SNELMENU_UPDATE_URL", null);
-            File.Delete(releases);
-            File.Delete(served);
-        }
+        finally { SynchronizationContext.SetSynchronizationContext(xunitContext); }
     }
 
     /// <summary>
