@@ -242,6 +242,7 @@ sealed class IconGrid : Control
             if (g.BarRect.Top <= ScrollY + _barH) idx = i;   // last group whose header has reached the top
             i++;
         }
+        if (i == 0) idx = -1;   // no visible group, so none is current
         if (idx == _current) return;
         _current = idx;
         CurrentGroupChanged?.Invoke(this, EventArgs.Empty);

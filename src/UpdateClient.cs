@@ -150,7 +150,9 @@ internal static class UpdateClient
             throw new UpdateException(Loc.T("De update-website gaf een ongeldige downloadlink."));
         if (!uri.IsAbsoluteUri)
             uri = new Uri(new Uri(UpdateSettings.BaseUrl), uri);
-        if (uri.Scheme != Uri.UriSchemeHttps && uri.Scheme != Uri.UriSchemeHttp)
+        // Het installatieprogramma komt over https; http alleen als de update-website zelf (een
+        // instelling die naar een testserver wijst) al over http loopt.
+        if (uri.Scheme != Uri.UriSchemeHttps && uri.Scheme != new Uri(UpdateSettings.BaseUrl).Scheme)
             throw new UpdateException(Loc.T("De update-website gaf een downloadlink die niet wordt ondersteund."));
         return uri.AbsoluteUri;
     }

@@ -34,6 +34,8 @@ public class BuiltInIconTests
         Assert.Equal([("Pijlen en navigatie", 12)], grid.VisibleGroups());
         search.Text = "chevron down";
         Assert.Equal([("Pijlen en navigatie", 3)], grid.VisibleGroups());
+        search.Text = "geen icoon heet zo";
+        Assert.Equal((0, -1), (grid.VisibleGroups().Count, grid.CurrentGroup));
         search.Text = "";
         Assert.Equal(all, grid.VisibleGroups().Sum(g => g.count));
         Assert.Equal(IconCategories.All.Sum(c => c.Icons.Length), all);

@@ -23,6 +23,7 @@ public class UpdateClientParseTests
     [InlineData("Onbekend antwoord", "Ontvangen: Onbekend antwoord")]
     [InlineData("TEXT|INFO|", "Ontvangen: TEXT|INFO|")]
     [InlineData("DOWNLOAD|INFO|Nieuw|ftp://host/setup.exe", "De update-website gaf een downloadlink die niet wordt ondersteund.")]
+    [InlineData("DOWNLOAD|INFO|Nieuw|http://host/setup.exe", "De update-website gaf een downloadlink die niet wordt ondersteund.")]
     public void ParseRejectsWhatIsNoReply(string body, string expected)
     {
         Loc.Init("nl", null);
