@@ -54,7 +54,7 @@ sealed class HelpButton : Control
             g.FillEllipse(bg, rect);
         if (Focused)
             using (Pen pen = new(SystemColors.ControlText) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot })
-                g.DrawEllipse(pen, 0.5f, 0.5f, Width - 2f, Height - 2f);
+                g.DrawEllipse(pen, 0.5f, 0.5f, Width - 1f, Height - 1f);
 
         // Net Fluent: Segoe UI Black, niet vetgedrukt (Bold) van een ander lettertype
         float fontSize = Height * 0.68f;

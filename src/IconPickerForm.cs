@@ -15,6 +15,7 @@ namespace SnelMenu {
         private readonly ListView _list = new ListView { Dock = DockStyle.Fill, View = View.LargeIcon, MultiSelect = false, HideSelection = false };
         private readonly ImageList _images = new ImageList { ColorDepth = ColorDepth.Depth32Bit };
         private readonly Label _status = new Label { AutoSize = true, Anchor = AnchorStyles.Left, ForeColor = SystemColors.GrayText };
+        private string _loadedFile = "";   // the file whose icons the list shows
         private readonly Button _ok = new Button { Text = "OK", AutoSize = true, MinimumSize = new Size(88, 30), Enabled = false };
 
         public IconPickerForm(string initialFile, int initialIndex) {
@@ -79,7 +80,7 @@ namespace SnelMenu {
         private void Accept() {
             if (_list.SelectedItems.Count == 0) return;
             int index = (int)_list.SelectedItems[0].Tag;
-            string file = _path.Text.Trim();
+            string file = _loadedFile;
             // Plain icon files are returned as just the path; every other file becomes
             // "path,index", for example "shell32.dll,4" for the fifth icon.
             SelectedSpec = file.EndsWith(".ico", StringComparison.OrdinalIgnoreCase) ? file : (file + "," + index);
@@ -96,6 +97,7 @@ namespace SnelMenu {
             // OK stays disabled until an item is selected again, because clearing the list does
             // not reliably raise a selection change.
             _ok.Enabled = false;
+            _loadedFile = file;
             try {
                 string resolved = file.Length == 0 ? null : IconProvider.ResolveTarget(file);
                 // An empty path and a missing file get different messages; both leave the list
@@ -113,10 +115,11 @@ namespace SnelMenu {
                 for (int i = 0; i < count; i++) {
                     Bitmap bitmap;
                     if (handles[i] != IntPtr.Zero) {
-                        using (Icon ico = Icon.FromHandle(handles[i])) {
+                        using (Icon ico = Icon.FromHandle(handles[i]))
+                        using (Bitmap converted = ico.ToBitmap()) {
                             // The bitmap is copied before the handle is destroyed, so the image
                             // list never refers to pixels owned by a freed icon handle.
-                            bitmap = new Bitmap(ico.ToBitmap());
+                            bitmap = new Bitmap(converted);
                         }
                         NativeMethods.DestroyIcon(handles[i]);
                     } else {

@@ -90,8 +90,9 @@ internal static class Program
                 // copy still shows the welcome window in the same language.
                 if (AdminHelper.RelaunchElevated(afterInstall ? $"{AfterInstallArg} --lang={Loc.Language}" : ""))
                     return; // UAC geaccepteerd; elevated exemplaar neemt over
-                // Toestemming geweigerd: mutex terugnemen en zonder administratorrechten doordraaien.
-                try { _ownsMutex = _mutex.WaitOne(0); } catch (AbandonedMutexException) { _ownsMutex = true; }
+                // Toestemming geweigerd: mutex terugnemen en zonder administratorrechten doordraaien,
+                // tenzij een ander exemplaar hem intussen heeft genomen.
+                if (!TakeBackMutex()) return;
                 noticeAfterRelaunch = Loc.T("UAC is geweigerd: SnelMenu draait zonder administratorrechten.");
             }
 
@@ -102,6 +103,13 @@ internal static class Program
         {
             ReleaseMutex();
         }
+    }
+
+    /// <summary>Takes the mutex back after a declined elevation; false when another copy holds it.</summary>
+    internal static bool TakeBackMutex()
+    {
+        try { _ownsMutex = _mutex!.WaitOne(0); } catch (AbandonedMutexException) { _ownsMutex = true; }
+        return _ownsMutex;
     }
 
     internal static void ReleaseMutex()

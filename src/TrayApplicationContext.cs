@@ -428,8 +428,12 @@ internal sealed class TrayApplicationContext : ApplicationContext
                     ExitApp();
                     return;
                 }
-                // At this point the mutex has been released and is not taken back, so this copy
-                // keeps running without owning it.
+                // Declined: the mutex is taken back, and this copy ends when another one took it meanwhile.
+                if (!Program.TakeBackMutex())
+                {
+                    ExitApp();
+                    return;
+                }
                 Balloon(Loc.T("UAC is geweigerd: SnelMenu draait nog zonder administratorrechten."), ToolTipIcon.Warning);
             }
         }
