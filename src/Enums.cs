@@ -1,6 +1,3 @@
-using System.Security.Cryptography;
-using System.Text.Json;
-
 namespace SnelMenu;
 
 /// <summary>Soort menu-item. Volgorde = numerieke waarden.</summary>
