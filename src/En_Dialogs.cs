@@ -1,5 +1,3 @@
-using System.Windows.Forms;
-
 namespace SnelMenu;
 
 // English translation of SnelMenu's user-facing strings.

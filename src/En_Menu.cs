@@ -1,8 +1,3 @@
-using System;
-using System.Drawing;
-using System.Runtime.InteropServices;
-using System.Windows.Forms;
-
 namespace SnelMenu;
 
 // English translation of SnelMenu's user-facing strings.

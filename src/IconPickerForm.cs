@@ -1,12 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices;
-using System.Text.Json;
-using System.Text.Json.Nodes;
-using System.Text.Json.Serialization;
 using System.Windows.Forms;
-using Microsoft.Win32;
 
 namespace SnelMenu {
     sealed class IconPickerForm : Form {
