@@ -27,7 +27,7 @@ sealed class IconGrid : Control
     }
 
     readonly List<Group> _groups = new();
-    readonly VScrollBar _bar = new VScrollBar { Dock = DockStyle.Right };
+    readonly VScrollBar _scrollBar = new VScrollBar { Dock = DockStyle.Right };
     Font _bold = null!;
 
     Item? _selected, _hover;
@@ -65,9 +65,9 @@ sealed class IconGrid : Control
                  ControlStyles.Selectable, true);
         TabStop = true;
         BackColor = SystemColors.Window;
-        Controls.Add(_bar);
+        Controls.Add(_scrollBar);
         // Scrolling repaints and re-evaluates which group is on screen.
-        _bar.ValueChanged += (_, _) => { Invalidate(); UpdateCurrentGroup(); };
+        _scrollBar.ValueChanged += (_, _) => { Invalidate(); UpdateCurrentGroup(); };
     }
 
     public event EventHandler? SelectionChanged;
@@ -126,9 +126,9 @@ sealed class IconGrid : Control
         _hover = null;
         // Layout must run before the scroll reset and the group test, because both read the new
         // content height and bar positions.
-        LayoutItems();                      // clamps the scroll range and repositions the bar
+        LayoutItems();                      // clamps the scroll range and repositions the scroll bar
         // Setting Value raises ValueChanged, so it is skipped when already at the top.
-        if (_bar.Value != 0) _bar.Value = 0;
+        if (_scrollBar.Value != 0) _scrollBar.Value = 0;
         // Computed indexes start at 0, so -1 never matches one, and the next call always raises
         // CurrentGroupChanged after a filter, even when the same index is on screen.
         _current = -1;
@@ -139,18 +139,18 @@ sealed class IconGrid : Control
     /// <summary>
     /// Scales a 96-DPI pixel size to the device. At 144 DPI (s = 1.5), 112 becomes 168.
     /// </summary>
-    static int R(float v, float s) => (int)Math.Round(v * s);
+    static int Scaled(float v, float s) => (int)Math.Round(v * s);
 
     void LayoutItems()
     {
         float s = DeviceDpi / 96f;
-        _pad      = R(10, s);
-        _tileW    = R(112, s);
-        _tileH    = R(92, s);
-        _gap      = R(4, s);
-        _barH     = R(28, s);
-        _iconPx   = R(40, s);
-        _iconTop  = R(10, s);
+        _pad      = Scaled(10, s);
+        _tileW    = Scaled(112, s);
+        _tileH    = Scaled(92, s);
+        _gap      = Scaled(4, s);
+        _barH     = Scaled(28, s);
+        _iconPx   = Scaled(40, s);
+        _iconTop  = Scaled(10, s);
 
         // The bold font follows Font and is rebuilt on every layout. The previous one is disposed
         // first.
@@ -159,7 +159,7 @@ sealed class IconGrid : Control
 
         // At least one tile wide, so a narrow window still lays out a single column instead of
         // zero.
-        int usable = Math.Max(_tileW, ClientSize.Width - _bar.Width - 2 * _pad);
+        int usable = Math.Max(_tileW, ClientSize.Width - _scrollBar.Width - 2 * _pad);
         // The added gap accounts for the missing gap after the last column. At 96 DPI with usable
         // 500: (500 + 4) / (112 + 4) = 4 columns.
         int cols = Math.Max(1, (usable + _gap) / (_tileW + _gap));
@@ -190,13 +190,13 @@ sealed class IconGrid : Control
         // bottom of the window.
         int view = Math.Max(1, ClientSize.Height);
         // Half a tile, so arrow-button clicks move the list in half rows.
-        _bar.SmallChange = Math.Max(1, _tileH / 2);
-        _bar.Maximum     = Math.Max(0, _contentH - 1);
-        _bar.LargeChange = view;
-        _bar.Enabled     = _contentH > view;
+        _scrollBar.SmallChange = Math.Max(1, _tileH / 2);
+        _scrollBar.Maximum     = Math.Max(0, _contentH - 1);
+        _scrollBar.LargeChange = view;
+        _scrollBar.Enabled     = _contentH > view;
         // With contentH 1000 and a 400 px view, Maximum is 999 and the reachable range ends at 999
         // - 400 + 1 = 600, so Value may not exceed contentH - view.
-        _bar.Value = Math.Clamp(_bar.Value, 0, Math.Max(0, _contentH - view));
+        _scrollBar.Value = Math.Clamp(_scrollBar.Value, 0, Math.Max(0, _contentH - view));
 
         Invalidate();
     }
@@ -216,12 +216,12 @@ sealed class IconGrid : Control
 
     // ---- scrolling ---------------------------------------------------------
 
-    int ScrollY => _bar.Value;
+    int ScrollY => _scrollBar.Value;
 
     void SetScroll(int value)
     {
         int max = Math.Max(0, _contentH - Math.Max(1, ClientSize.Height));
-        _bar.Value = Math.Clamp(value, 0, max);
+        _scrollBar.Value = Math.Clamp(value, 0, max);
     }
 
     public void ScrollToGroup(int visibleIndex)
@@ -253,7 +253,7 @@ sealed class IconGrid : Control
         base.OnMouseWheel(e);
         // One wheel notch (delta 120) moves three SmallChanges, about 1.5 tile heights. A positive
         // delta scrolls up.
-        SetScroll(ScrollY - (int)(e.Delta / 120.0 * 3 * _bar.SmallChange));
+        SetScroll(ScrollY - (int)(e.Delta / 120.0 * 3 * _scrollBar.SmallChange));
     }
 
     void EnsureVisible(Item it)
@@ -465,7 +465,7 @@ sealed class IconGrid : Control
         using var bg = new SolidBrush(Color.FromArgb(229, 229, 229));
         g.FillRectangle(bg, bar);
         float s = DeviceDpi / 96f;
-        var label = new Rectangle(bar.Left + R(10, s), bar.Top, bar.Width - R(20, s), bar.Height);
+        var label = new Rectangle(bar.Left + Scaled(10, s), bar.Top, bar.Width - Scaled(20, s), bar.Height);
         TextRenderer.DrawText(g, Loc.T(grp.Name), _bold ?? Font, label,
             Color.FromArgb(70, 70, 70),
             TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis |
@@ -480,7 +480,7 @@ sealed class IconGrid : Control
         bool hov = ReferenceEquals(it, _hover);
         if (sel || hov)
         {
-            using var path = Rounded(r, R(4, DeviceDpi / 96f));
+            using var path = Rounded(r, Scaled(4, DeviceDpi / 96f));
             using var fill = new SolidBrush(sel ? Color.FromArgb(205, 232, 255) : Color.FromArgb(233, 243, 252));
             g.FillPath(fill, path);
             if (sel)
@@ -490,11 +490,11 @@ sealed class IconGrid : Control
             }
         }
 
-        int ix = r.Top + _iconTop;
+        int iy = r.Top + _iconTop;
         if (it.Image != null)
-            g.DrawImage(it.Image, r.Left + (r.Width - _iconPx) / 2, ix, _iconPx, _iconPx);
+            g.DrawImage(it.Image, r.Left + (r.Width - _iconPx) / 2, iy, _iconPx, _iconPx);
 
-        int ty = ix + _iconPx + R(4, DeviceDpi / 96f);
+        int ty = iy + _iconPx + Scaled(4, DeviceDpi / 96f);
         // At 96 DPI the caption starts 54 px below the tile top, leaving 92 - 54 - 2 = 36 px. The
         // minimum of 1 keeps the rectangle non-empty on tiny tiles.
         var text = new Rectangle(r.Left + 2, ty, r.Width - 4, Math.Max(1, r.Bottom - ty - 2));
