@@ -10,7 +10,7 @@ static class En_Settings {
     /// source string character for character, including trailing punctuation, double spaces and the
     /// "▲" glyph. A phrase that differs by even one space finds no pair here.
     /// </summary>
-    internal static readonly (string nl, string en)[] Pairs = new (string, string)[]
+    internal static readonly (string Nl, string En)[] Pairs =
     {
         ("Normaal", "Normal"),
         ("Geminimaliseerd", "Minimized"),
