@@ -423,13 +423,9 @@ internal sealed class TrayApplicationContext : ApplicationContext
             {
                 // The mutex is released before relaunching so the elevated copy can acquire it.
                 Program.ReleaseMutex();
-                if (AdminHelper.RelaunchElevated(""))
-                {
-                    ExitApp();
-                    return;
-                }
-                // Declined: the mutex is taken back, and this copy ends when another one took it meanwhile.
-                if (!Program.TakeBackMutex())
+                // This copy ends when the elevated one starts, or when UAC is declined and another copy
+                // took the mutex meanwhile; otherwise it takes the mutex back and runs on.
+                if (AdminHelper.RelaunchElevated("") || !Program.TakeBackMutex())
                 {
                     ExitApp();
                     return;
