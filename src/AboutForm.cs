@@ -25,7 +25,7 @@ internal sealed class AboutForm : Form
 
         var logo = new PictureBox
         {
-            Image = new Icon(Program.AppIcon, new Size(128, 128)).ToBitmap(),
+            Image = Program.LogoBitmap(),
             SizeMode = PictureBoxSizeMode.Zoom,
             Size = new Size(64, 64),
             Margin = new Padding(0, 0, 16, 0),

@@ -12,6 +12,13 @@ internal static class Program
     /// <summary>App-icoon (logo) uit de resources; wordt voor het venster/tray/balloons gebruikt.</summary>
     public static Icon AppIcon { get; private set; } = SystemIcons.Application;
 
+    /// <summary>Het logo op 128 pixels voor de vensters; het tijdelijke icoon wordt meteen vrijgegeven.</summary>
+    public static Bitmap LogoBitmap()
+    {
+        using var icon = new Icon(AppIcon, new Size(128, 128));
+        return icon.ToBitmap();
+    }
+
     private static Mutex? _mutex;
     private static bool _ownsMutex;
 

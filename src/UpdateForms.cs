@@ -49,7 +49,7 @@ internal sealed class UpdateForm : Form
 
         var picIcon = new PictureBox
         {
-            Image = new Icon(Program.AppIcon, new Size(128, 128)).ToBitmap(),
+            Image = Program.LogoBitmap(),
             SizeMode = PictureBoxSizeMode.Zoom,
             Size = new Size(64, 64),
             Location = new Point(20, 20),
@@ -602,7 +602,7 @@ internal sealed class UpdateNoticeForm : Form
 
         var picIcon = new PictureBox
         {
-            Image = new Icon(Program.AppIcon, new Size(128, 128)).ToBitmap(),
+            Image = Program.LogoBitmap(),
             SizeMode = PictureBoxSizeMode.Zoom,
             Size = new Size(48, 48),
             Location = new Point(20, 20),

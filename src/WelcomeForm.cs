@@ -35,10 +35,9 @@ internal sealed class WelcomeForm : Form
 
         // The icon is taken at 128 pixels and zoomed down to 56 so it stays sharp on high-DPI
         // screens.
-        using var icon = new Icon(Program.AppIcon, new Size(128, 128));
         var logo = new PictureBox
         {
-            Image    = icon.ToBitmap(),
+            Image    = Program.LogoBitmap(),
             SizeMode = PictureBoxSizeMode.Zoom,
             Size     = new Size(56, 56),
             Margin   = new Padding(0, 0, 16, 0)
